@@ -13,7 +13,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.ComponentModel;
 using Microsoft.Win32.SafeHandles;
-using mcp2221_dll_m_dotnet;
+using mcp2221_dll_m;
 
 namespace TorbeZa {
     public partial class Form1 : Form {

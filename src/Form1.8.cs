@@ -7,7 +7,7 @@ using System.Windows.Forms.DataVisualization.Charting;
 using System.Runtime.Remoting.Channels;
 
 // MCP2221_dll_UM
-using Mcp2221_Dll_M;
+using mcp2221_dll_m;
 
 namespace TorbeZa
 {

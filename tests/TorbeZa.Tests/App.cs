@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO.Ports;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TorbeZa.Tests
+{
+    /// <summary>
+    /// The program as a user starts it: Form1 shown, with timer1 stopped so each test decides
+    /// when the port scan runs (tick()). Message boxes are closed as they appear and their texts
+    /// kept in messages; answer picks the button for the next Yes/No boxes.
+    /// </summary>
+    public sealed class App : IDisposable
+    {
+        const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        public readonly Form1 form;
+        public readonly List<string> messages = new List<string>();
+        public DialogResult answer = DialogResult.Yes;
+        readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
+
+        public App()
+        {
+            closer.Interval = 50;
+            closer.Tick += close_message_boxes;
+            closer.Start();
+            form = new Form1();
+            get<System.Windows.Forms.Timer>("timer1").Enabled = false;
+            form.Show();
+            pump();
+        }
+
+        public T get<T>(string name)
+        {
+            return (T)typeof(Form1).GetField(name, any).GetValue(form);
+        }
+
+        public void set(string name, object value)
+        {
+            typeof(Form1).GetField(name, any).SetValue(form, value);
+        }
+
+        public object call(string name, params object[] args)
+        {
+            return typeof(Form1).GetMethod(name, any).Invoke(form, args);
+        }
+
+        public void click(string name)
+        {
+            object control = typeof(Form1).GetField(name, any).GetValue(form);
+            if (control is ToolStripItem item)
+            {
+                item.PerformClick();
+            }
+            else if (control is Button button)
+            {
+                button.PerformClick();
+            }
+            else
+            {
+                control.GetType().GetMethod("OnClick", any).Invoke(control, new object[] { EventArgs.Empty });
+            }
+            pump();
+        }
+
+        public string text(string name)
+        {
+            object control = typeof(Form1).GetField(name, any).GetValue(form);
+            return (string)control.GetType().GetProperty("Text").GetValue(control);
+        }
+
+        public DataGridView grid
+        {
+            get { return get<DataGridView>("dataGridView1"); }
+        }
+
+        /// <summary>One tick of timer1: the port scan and the stream and CAN timeouts.</summary>
+        public void tick()
+        {
+            call("timer1_Tick_1", this, EventArgs.Empty);
+            pump();
+        }
+
+        public void pump(int milliseconds = 0)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            do
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            while (watch.ElapsedMilliseconds < milliseconds);
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Mono never raises SerialPort.DataReceived on Linux: raise it as the runtime would,
+        /// once for each line the module has sent, until it stays quiet for quiet_ms.
+        /// </summary>
+        public void receive(int quiet_ms = 300)
+        {
+            SerialPort port = form.serialPort1;
+            MethodInfo raise = typeof(SerialPort).GetMethod("OnDataReceived", any, null, new Type[] { typeof(SerialDataReceivedEventArgs) }, null);
+            ConstructorInfo args = typeof(SerialDataReceivedEventArgs).GetConstructor(any, null, new Type[] { typeof(SerialData) }, null);
+            Stopwatch quiet = Stopwatch.StartNew();
+            while (quiet.ElapsedMilliseconds < quiet_ms)
+            {
+                if (port.IsOpen && port.BytesToRead > 0)
+                {
+                    raise.Invoke(port, new object[] { args.Invoke(new object[] { SerialData.Chars }) });
+                    quiet.Restart();
+                }
+                pump();
+            }
+        }
+
+        public bool said(string message)
+        {
+            return messages.Exists(m => m.Contains(message));
+        }
+
+        void close_message_boxes(object sender, EventArgs e)
+        {
+            foreach (Form box in new List<Form>(Application.OpenForms.Cast()))
+            {
+                if (box.GetType().Name != "MessageBoxForm")
+                {
+                    continue;
+                }
+                messages.Add(box.Text + ": " + (string)box.GetType().GetField("msgbox_text", any).GetValue(box));
+                Button[] buttons = (Button[])box.GetType().GetField("buttons", any).GetValue(box);
+                Button pick = Array.Find(buttons, b => b != null && b.DialogResult == answer) ?? Array.Find(buttons, b => b != null);
+                pick.PerformClick();
+            }
+        }
+
+        public void Dispose()
+        {
+            if (form.serialPort1.IsOpen)
+            {
+                form.serialPort1.Close();
+            }
+            form.Dispose();
+            foreach (Form other in new List<Form>(Application.OpenForms.Cast()))
+            {
+                other.Dispose();
+            }
+            closer.Dispose();
+            pump();
+        }
+    }
+
+    static class OpenForms
+    {
+        public static IEnumerable<Form> Cast(this FormCollection forms)
+        {
+            foreach (Form form in forms)
+            {
+                yield return form;
+            }
+        }
+    }
+}
