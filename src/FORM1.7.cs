@@ -535,6 +535,25 @@ namespace TorbeZa
             }
         }
 
+        private void toolStripComboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // Tuning Mode (index 4) is no module mode: it opens the wideband input controls, and
+            // tuning keeps a table read from putting the module's mode back in the box.
+            if (toolStripComboBox1.SelectedIndex == 4)
+            {
+                tuning = 1;
+                if (form3.IsDisposed)
+                {
+                    form3 = new Tuning();
+                }
+                form3.Show();
+            }
+            else
+            {
+                tuning = 0;
+            }
+        }
+
         private void button3_Click(object sender, EventArgs e)
         {
             serial_rcv = 1;

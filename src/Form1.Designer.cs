@@ -249,6 +249,7 @@ namespace TorbeZa
             this.toolStripComboBox1.Name = "toolStripComboBox1";
             this.toolStripComboBox1.Size = new System.Drawing.Size(150, 25);
             this.toolStripComboBox1.ToolTipText = "Operating mode";
+            this.toolStripComboBox1.SelectedIndexChanged += new System.EventHandler(this.toolStripComboBox1_SelectedIndexChanged);
             //
             // toolStripTextBox1
             //

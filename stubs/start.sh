@@ -1,12 +1,17 @@
 #!/usr/bin/env bash
-# Builds and starts the program with its stand-ins: the Mx2 module on /dev/ttyUSB0.
-# Under Xvfb when there is no display.
+# Builds and starts the program with its stand-ins: the Mx2 module on /dev/ttyUSB0
+# (stubs/Mx2Device). Under Xvfb when there is no display.
 set -e
 source "$(dirname "$0")/env.sh"
 cd "$top"
 dotnet build src/TorbeZa.csproj
+python3 stubs/Mx2Device/mx2_device.py "$@" > /tmp/mx2-device.log &
+module=$!
+trap 'kill $module 2>/dev/null' EXIT
+sleep 1
 cd src/bin/Debug/net48
 if [ -z "$DISPLAY" ]; then
-    exec xvfb-run -a mono TorbeZa.exe
+    xvfb-run -a mono TorbeZa.exe
+else
+    mono TorbeZa.exe
 fi
-exec mono TorbeZa.exe
