@@ -131,10 +131,11 @@ class Module:
         return ys[-1], ROWS - 1
 
     def frame(self, step):
-        """One live frame: the primary input sweeps up and down its table's range."""
+        """One live frame: the primary input sweeps up and down its table's range, starting
+        at 30 % of it."""
         primary_table, secondary_table, output_table = self.tables
         low, high = min(primary_table["hz"]), max(primary_table["hz"])
-        phase = (step % 200) / 100.0
+        phase = ((step + 30) % 200) / 100.0
         sweep = phase if phase <= 1.0 else 2.0 - phase
         primary = int(low + sweep * (high - low))
         secondary = int(primary * 0.9)

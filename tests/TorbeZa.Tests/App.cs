@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO.Ports;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Windows.Forms.DataVisualization.Charting;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,6 +24,8 @@ namespace TorbeZa.Tests
         public readonly Form1 form;
         public readonly List<string> messages = new List<string>();
         public DialogResult answer = DialogResult.Yes;
+        /// <summary>The file the next open or save dialog picks; null cancels it.</summary>
+        public string file = null;
         readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer();
 
         public App()
@@ -50,10 +54,14 @@ namespace TorbeZa.Tests
             return typeof(Form1).GetMethod(name, any).Invoke(form, args);
         }
 
-        public void click(string name)
+        public void click(string name, bool then_pump = true)
         {
             object control = typeof(Form1).GetField(name, any).GetValue(form);
-            if (control is ToolStripItem item)
+            if (control is ToolStripSplitButton split)
+            {
+                split.PerformButtonClick();
+            }
+            else if (control is ToolStripItem item)
             {
                 item.PerformClick();
             }
@@ -65,7 +73,10 @@ namespace TorbeZa.Tests
             {
                 control.GetType().GetMethod("OnClick", any).Invoke(control, new object[] { EventArgs.Empty });
             }
-            pump();
+            if (then_pump)
+            {
+                pump();
+            }
         }
 
         public string text(string name)
@@ -124,17 +135,61 @@ namespace TorbeZa.Tests
             return messages.Exists(m => m.Contains(message));
         }
 
+        /// <summary>
+        /// Mono's chart control holds no chart areas or series and its axes are missing: put in
+        /// what the designer gives the chart on Windows, so the steps before the chart calls
+        /// that Mono does not implement (Points.AddXY, Points.Clear) run.
+        /// </summary>
+        public void give_chart_its_areas()
+        {
+            Chart chart = get<Chart>("chart1");
+            ChartArea area = new ChartArea();
+            area.Name = "ChartArea1";
+            area.AxisX = new Axis();
+            area.AxisY = new Axis();
+            area.AxisY2 = new Axis();
+            put(chart.ChartAreas, area);
+            foreach (string name in new[] { "g/sec", "Output", "Primary", "Secondary", "Lambda" })
+            {
+                Series series = new Series();
+                series.Name = name;
+                put(chart.Series, series);
+            }
+        }
+
+        static void put<T>(Collection<T> collection, T item)
+        {
+            ((IList<T>)typeof(Collection<T>).GetField("items", any).GetValue(collection)).Add(item);
+        }
+
         void close_message_boxes(object sender, EventArgs e)
         {
             foreach (Form box in new List<Form>(Application.OpenForms.Cast()))
             {
+                if (box.GetType().Name == "DialogForm")
+                {
+                    object dialog = box.GetType().GetField("owner", any).GetValue(box);
+                    if (dialog is FileDialog)
+                    {
+                        if (file == null)
+                        {
+                            typeof(FileDialog).GetMethod("OnClickCancelButton", any).Invoke(dialog, new object[] { this, EventArgs.Empty });
+                        }
+                        else
+                        {
+                            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", any).GetValue(dialog)).Text = file;
+                            typeof(FileDialog).GetMethod("OnClickOpenSaveButton", any).Invoke(dialog, new object[] { this, EventArgs.Empty });
+                        }
+                    }
+                    continue;
+                }
                 if (box.GetType().Name != "MessageBoxForm")
                 {
                     continue;
                 }
                 messages.Add(box.Text + ": " + (string)box.GetType().GetField("msgbox_text", any).GetValue(box));
                 Button[] buttons = (Button[])box.GetType().GetField("buttons", any).GetValue(box);
-                Button pick = Array.Find(buttons, b => b != null && b.DialogResult == answer) ?? Array.Find(buttons, b => b != null);
+                Button pick = Array.Find(buttons, b => b != null && b.Text.Replace("&", "") == answer.ToString()) ?? Array.Find(buttons, b => b != null);
                 pick.PerformClick();
             }
         }

@@ -44,20 +44,26 @@ namespace TorbeZa.Tests
             }
         }
 
+        /// <summary>Whether the stand-in has received the command (it logs it within a moment).</summary>
         public bool got(string command)
         {
-            lock (commands)
-            {
-                return commands.Exists(c => c.Contains(command));
-            }
+            return count(command) > 0;
         }
 
         public int count(string command)
         {
-            lock (commands)
+            Stopwatch watch = Stopwatch.StartNew();
+            int found;
+            do
             {
-                return commands.FindAll(c => c == command).Count;
+                Thread.Sleep(50);
+                lock (commands)
+                {
+                    found = commands.FindAll(c => c.Contains(command)).Count;
+                }
             }
+            while (watch.ElapsedMilliseconds < (found > 0 ? 300 : 1500));
+            return found;
         }
 
         static string find_top()
