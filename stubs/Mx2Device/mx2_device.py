@@ -6,7 +6,8 @@ module's serial protocol as the program uses it: 7-character commands, replies a
 in "\\n" or as raw bytes. It keeps the module's state (three calibration tables, mode, Ignore
 Below, input and output types, dual output, faults, firmware number, unit ID) and every reply is
 computed from that state and from what the program sent. Its unit ID starts as an ID that is not
-registered and changes only through XWRSERI.
+registered and changes only through XWRSERI. Behind the module's CAN side sits a plain simulated
+ECU (class Ecu).
 """
 import argparse
 import os
@@ -73,10 +74,112 @@ class Port:
         self.write(text + "\n")
 
 
+class Ecu:
+    """A plain engine ECU on the CAN bus behind the module, answering per ISO 15765-4 and
+    SAE J1979 from its own state: a VIN, pending, stored and permanent trouble codes (Mode 04
+    clears the first two), and live values that move."""
+
+    VIN = "1G1YY26U465100001"
+    PIDS = [0x04, 0x05, 0x0C, 0x06, 0x0D, 0x07, 0x08, 0x09, 0x10, 0x0F, 0x11, 0x0B, 0x0E, 0x44]
+
+    def __init__(self, ids, kbps):
+        self.ids = ids
+        self.kbps = kbps
+        self.pending = [0x0171]
+        self.stored = [0x0300, 0x0301, 0x4123]
+        self.permanent = [0x0300]
+        self.learned = True
+        self.started = time.monotonic()
+
+    def answer_id(self):
+        return "18DAF110" if self.ids == 29 else "7E8"
+
+    def hears(self, module_kbps, module_extended, request_id=None):
+        if module_kbps != self.kbps or module_extended != (self.ids == 29):
+            return False
+        if request_id is None:
+            return True
+        return request_id in ((0x7E0, 0x7DF) if self.ids == 11 else (0x18DA10F1, 0x18DB33F1))
+
+    def pid_bytes(self, pid):
+        """The data bytes of a Mode 01 PID now."""
+        t = time.monotonic() - self.started
+        wave = (int(t * 10) % 20) / 20.0
+        if pid == 0x0C:
+            rpm = int((800 + 2000 * wave) * 4)
+            return [rpm >> 8, rpm & 0xFF]
+        if pid == 0x10:
+            maf = int((5 + 60 * wave) * 100)
+            return [maf >> 8, maf & 0xFF]
+        if pid == 0x44:
+            value = int(32768 * (0.98 + 0.04 * wave))
+            return [value >> 8, value & 0xFF]
+        values = {0x04: 40 + int(100 * wave), 0x05: 130, 0x06: 128 + int(10 * wave) - 5,
+                  0x07: 131, 0x08: 128 - int(8 * wave) + 4, 0x09: 126, 0x0B: 35 + int(60 * wave),
+                  0x0D: int(80 * wave), 0x0E: 140, 0x0F: 65, 0x11: 30 + int(120 * wave)}
+        return [values[pid]]
+
+    def codes(self, service):
+        return {0x07: self.pending, 0x03: self.stored, 0x0A: self.permanent}[service]
+
+    def answer(self, data):
+        """The ECU's answer frames (8 data bytes each) to a request frame."""
+        length, service = data[0], data[1] if len(data) > 1 else 0
+        if length == 2 and service == 0x01 and data[2] in self.PIDS:
+            payload = [0x41, data[2]] + self.pid_bytes(data[2])
+        elif length == 2 and service == 0x09 and data[2] == 0x02:
+            payload = [0x49, 0x02, 0x01] + [ord(c) for c in self.VIN]
+        elif length == 1 and service in (0x07, 0x03, 0x0A):
+            codes = self.codes(service)
+            payload = [service + 0x40, len(codes)]
+            for code in codes:
+                payload += [code >> 8, code & 0xFF]
+        elif length == 1 and service == 0x04:
+            self.pending = []
+            self.stored = []
+            payload = [0x44]
+        else:
+            payload = [0x7F, service, 0x11]
+        return self.frames(payload)
+
+    @staticmethod
+    def frames(payload):
+        if len(payload) <= 7:
+            return [([len(payload)] + payload + [0] * 7)[:8]]
+        frames = [[0x10 | (len(payload) >> 8), len(payload) & 0xFF] + payload[:6]]
+        rest, sequence = payload[6:], 1
+        while rest:
+            frames.append(([0x20 | sequence] + rest[:7] + [0] * 7)[:8])
+            rest, sequence = rest[7:], (sequence + 1) % 16
+        return frames
+
+    def traffic(self, step, extended):
+        """Bus frames other nodes send: (id, 8 data bytes)."""
+        t = step % 256
+        ids = [0x18FEF100, 0x18F00400, 0x18FEEE00] if extended else [0x0C9, 0x1E9, 0x3D1]
+        return [(ids[0], [0x12, t, 0x00, 0x40, 0x00, 0x00, 0x00, 0x00]),
+                (ids[1], [0x34, 0x00, (t // 8) & 0xFF, 0x00, 0x00, 0x00, 0x00, 0x00]),
+                (ids[2], [0x12, 0x7D, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00])]
+
+
+def can_lines(can_id, data):
+    """A CAN frame as the module hands it to the program: one line per token."""
+    text = "%X" % can_id if can_id > 0x7FF else "%03X" % can_id
+    return "RX  \n" + text + "\n%02X\n" % len(data) + "".join("%02X\n" % byte for byte in data)
+
+
 class Module:
-    def __init__(self, port, firmware):
+    def __init__(self, port, firmware, ecu):
         self.port = port
         self.firmware = firmware
+        self.ecu = ecu
+        self.kbps = 500
+        self.extended = False
+        self.resistor = False
+        self.can_errors = 0
+        self.can_running = False
+        self.id_filter = None
+        self.byte_filter = None
         self.tables = [default_table(1.0), default_table(0.8), default_table(1.0)]
         self.mode = 0
         self.ignore_below = 0
@@ -171,6 +274,112 @@ class Module:
             step += 1
             time.sleep(0.1)
 
+
+    # --- CAN -------------------------------------------------------------------------------
+
+    def to_ecu(self, request_id, data):
+        """Puts a frame on the bus; the ECU's answer frames come back to the program."""
+        if not self.ecu.hears(self.kbps, self.extended, request_id):
+            self.can_errors += 1
+            return
+        answer_id = int(self.ecu.answer_id(), 16)
+        for frame in self.ecu.answer(data):
+            self.port.write(can_lines(answer_id, frame))
+
+    def open_session(self):
+        if self.ecu.hears(self.kbps, self.extended):
+            self.port.write(can_lines(int(self.ecu.answer_id(), 16), [0x01, 0x7E, 0, 0, 0, 0, 0, 0]))
+        else:
+            self.can_errors += 1
+
+    def bus_stream(self):
+        step = 0
+        while self.can_running:
+            if self.ecu.hears(self.kbps, self.extended):
+                for can_id, data in self.ecu.traffic(step, self.extended):
+                    if self.id_filter is not None and can_id != self.id_filter:
+                        continue
+                    if self.byte_filter is not None and data[self.byte_filter[0] % 8] != self.byte_filter[1]:
+                        continue
+                    self.port.write(can_lines(can_id, data))
+            step += 1
+            time.sleep(0.05)
+
+    def pid_stream(self, pids):
+        while self.can_running:
+            if self.ecu.hears(self.kbps, self.extended):
+                answer_id = int(self.ecu.answer_id(), 16)
+                for pid in pids:
+                    for frame in self.ecu.answer([0x02, 0x01, pid]):
+                        self.port.write(can_lines(answer_id, frame))
+            time.sleep(0.1)
+
+    def start(self, target, *args):
+        self.can_running = True
+        threading.Thread(target=target, args=args, daemon=True).start()
+
+    def handle_can(self, command):
+        port = self.port
+        if command == "XRXFLAG":
+            port.line("0x%02X" % (0x04 if self.can_errors else 0x00))
+            port.line("0x%04X" % (0x0020 if self.can_running else 0x0000))
+            port.line("0x0000")
+            port.line(str(min(self.can_errors, 255)))
+        elif command == "XGETKPS":
+            port.line(str(self.kbps))
+        elif command in ("XKPS500", "XKPS250"):
+            self.kbps = int(command[4:])
+            port.line("CAN bus speed set to %d kbps" % self.kbps)
+        elif command == "XFUELPR":
+            port.line("Fuel pressure = %.1f psi" % (58.0 + (time.monotonic() % 3)))
+        elif command in ("XRESIST", "XNOREST"):
+            self.resistor = command == "XRESIST"
+            port.line("Termination resistor " + ("enabled" if self.resistor else "disabled"))
+        elif command in ("XEXTEND", "XNOEXTN"):
+            self.extended = command == "XEXTEND"
+        elif command == "XTOYCOM":
+            self.open_session()
+        elif command == "XTOYALL":
+            if self.ecu.hears(self.kbps, self.extended):
+                self.ecu.learned = False
+                port.write(can_lines(int(self.ecu.answer_id(), 16), [0x02, 0x7B, 0x02, 0, 0, 0, 0, 0]))
+        elif command == "XCANSTR":
+            port.line("CAN bus data stream at %d kbps " % self.kbps)
+            self.start(self.bus_stream)
+        elif command == "XFLTRID":
+            port.line("Ready")
+            value = port.read(4, timeout=2.0)
+            self.id_filter = int.from_bytes(value, "big") if len(value) == 4 else None
+            port.line("Filtering CAN ID %X" % (self.id_filter or 0))
+        elif command == "XCANFLR":
+            port.line("Ready")
+            value = port.read(2, timeout=2.0)
+            if len(value) == 2:
+                self.byte_filter = (value[0], value[1])
+                port.line("Filtering data byte %d = %02X" % self.byte_filter)
+        elif command == "XPIDSCN":
+            port.line("Ready")
+            value = port.read(2, timeout=2.0)
+            mask = int.from_bytes(value, "big") if len(value) == 2 else 0
+            self.log("PID mask %d" % mask)
+            pids = [pid for bit, pid in enumerate(Ecu.PIDS) if mask & (1 << bit)]
+            port.line("Scanning %d PIDs" % len(pids))
+            self.start(self.pid_stream, pids)
+        elif command == "XCUSCAN":
+            port.line("Ready")
+            header = port.read(5, timeout=2.0)
+            data = port.read(header[4], timeout=2.0) if len(header) == 5 else b""
+            port.line("Frame sent")
+            if len(header) == 5 and data:
+                self.to_ecu(int.from_bytes(header[:4], "big"), list(data))
+        elif command == "XENDCAN":
+            self.can_running = False
+            self.id_filter = None
+            self.byte_filter = None
+        else:
+            return False
+        return True
+
     # --- commands ---------------------------------------------------------------------------
 
     def handle(self, command):
@@ -240,6 +449,8 @@ class Module:
             self.streaming = False
             time.sleep(0.15)
             port.line("STOP")
+        else:
+            self.handle_can(command)
 
     def run(self):
         while True:
@@ -259,6 +470,10 @@ def main():
     parser = argparse.ArgumentParser(description=__doc__.splitlines()[0])
     parser.add_argument("--link", default="/dev/ttyUSB0")
     parser.add_argument("--firmware", type=int, default=12)
+    parser.add_argument("--ecu-ids", type=int, choices=[11, 29], default=11,
+                        help="the ECU's identifiers: 11-bit (7E0/7E8) or 29-bit (18DA10F1/18DAF110)")
+    parser.add_argument("--ecu-kbps", type=int, choices=[500, 250], default=500,
+                        help="the car's CAN bus speed")
     options = parser.parse_args()
 
     master, slave = os.openpty()
@@ -278,7 +493,7 @@ def main():
     signal.signal(signal.SIGINT, stop)
     sys.stdout.write("Mx2 stand-in on %s (%s)\n" % (options.link, os.ttyname(slave)))
     sys.stdout.flush()
-    Module(Port(master), options.firmware).run()
+    Module(Port(master), options.firmware, Ecu(options.ecu_ids, options.ecu_kbps)).run()
 
 
 if __name__ == "__main__":

@@ -110,24 +110,52 @@ namespace TorbeZa.Tests
         }
 
         /// <summary>
-        /// Mono never raises SerialPort.DataReceived on Linux: raise it as the runtime would,
-        /// once for each line the module has sent, until it stays quiet for quiet_ms.
+        /// Mono never raises SerialPort.DataReceived on Linux: raise it as the runtime would
+        /// while the module has sent bytes that the program takes, until nothing more has come
+        /// for quiet_ms or for at most max_ms.
         /// </summary>
-        public void receive(int quiet_ms = 300)
+        public void receive(int quiet_ms = 300, int max_ms = 8000)
         {
             SerialPort port = form.serialPort1;
             MethodInfo raise = typeof(SerialPort).GetMethod("OnDataReceived", any, null, new Type[] { typeof(SerialDataReceivedEventArgs) }, null);
             ConstructorInfo args = typeof(SerialDataReceivedEventArgs).GetConstructor(any, null, new Type[] { typeof(SerialData) }, null);
             Stopwatch quiet = Stopwatch.StartNew();
-            while (quiet.ElapsedMilliseconds < quiet_ms)
+            Stopwatch total = Stopwatch.StartNew();
+            while (quiet.ElapsedMilliseconds < quiet_ms && total.ElapsedMilliseconds < max_ms)
             {
-                if (port.IsOpen && port.BytesToRead > 0)
+                int before = port.IsOpen ? port.BytesToRead : 0;
+                if (before > 0)
                 {
                     raise.Invoke(port, new object[] { args.Invoke(new object[] { SerialData.Chars }) });
-                    quiet.Restart();
                 }
                 pump();
+                if (before > 0 && (!port.IsOpen || port.BytesToRead != before))
+                {
+                    quiet.Restart();
+                }
+                // A CAN frame the program has begun is finished first.
+                if (total.ElapsedMilliseconds >= max_ms && get<int>("data_count") != 0)
+                {
+                    max_ms += 100;
+                }
             }
+        }
+
+        /// <summary>The CAN tools window (Form1.form2).</summary>
+        public CAN can
+        {
+            get { return (CAN)typeof(Form1).GetField("form2", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+        }
+
+        public T can_get<T>(string name)
+        {
+            return (T)typeof(CAN).GetField(name, any).GetValue(can);
+        }
+
+        public void can_click(string name)
+        {
+            can_get<Button>(name).PerformClick();
+            pump();
         }
 
         public bool said(string message)
