@@ -37,6 +37,7 @@ namespace TorbeZa
             this.label1 = new System.Windows.Forms.Label();
             this.comboBox3 = new System.Windows.Forms.ComboBox();
             this.comboBox2 = new System.Windows.Forms.ComboBox();
+            this.button12 = new System.Windows.Forms.Button();
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.toolStripButton3 = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton4 = new System.Windows.Forms.ToolStripButton();
@@ -149,6 +150,7 @@ namespace TorbeZa
             this.tabPage1.Controls.Add(this.toolStrip1);
             this.tabPage1.Controls.Add(this.comboBox2);
             this.tabPage1.Controls.Add(this.comboBox3);
+            this.tabPage1.Controls.Add(this.button12);
             this.tabPage1.Controls.Add(this.label1);
             this.tabPage1.Controls.Add(this.label5);
             this.tabPage1.Controls.Add(this.textBox6);
@@ -346,6 +348,17 @@ namespace TorbeZa
             this.comboBox2.TabIndex = 2;
             this.toolTip1.SetToolTip(this.comboBox2, "Fill the table with a factory MAF table");
             this.comboBox2.SelectedIndexChanged += new System.EventHandler(this.comboBox2_SelectedIndexChanged);
+            //
+            // button12
+            //
+            this.button12.Location = new System.Drawing.Point(203, 49);
+            this.button12.Name = "button12";
+            this.button12.Size = new System.Drawing.Size(100, 25);
+            this.button12.TabIndex = 17;
+            this.button12.Text = "View Cal";
+            this.toolTip1.SetToolTip(this.button12, "Show the tables of a saved calibration file (.trpcal)");
+            this.button12.UseVisualStyleBackColor = true;
+            this.button12.Click += new System.EventHandler(this.button12_Click);
             //
             // toolStrip1
             //

@@ -169,9 +169,12 @@ def can_lines(can_id, data):
 
 
 class Module:
-    def __init__(self, port, firmware, ecu):
+    def __init__(self, port, firmware, ecu, boot_failures):
         self.port = port
         self.firmware = firmware
+        self.boot = False
+        self.boot_failures = boot_failures
+        self.image = b""
         self.ecu = ecu
         self.kbps = 500
         self.extended = False
@@ -380,6 +383,31 @@ class Module:
             return False
         return True
 
+
+    # --- bootloader -------------------------------------------------------------------------
+
+    def take_image(self):
+        """Boot mode: the bootloader communicator sends "BL", the image length (4 bytes, high
+        first), the image and its 8-bit sum. The module answers "OK n" once it has the whole image
+        (then runs it: an image that starts with TRPMAF gives its 7th byte as the firmware
+        number) or "ERR n" and waits for the image again."""
+        if self.port.read(1) != b"B" or self.port.read(1, timeout=1.0) != b"L":
+            return
+        header = self.port.read(4, timeout=2.0)
+        length = int.from_bytes(header, "big") if len(header) == 4 else 0
+        image = self.port.read(length, timeout=10.0)
+        checksum = self.port.read(1, timeout=2.0)
+        self.log("boot image %d of %d bytes" % (len(image), length))
+        if len(image) != length or not checksum or checksum[0] != sum(image) & 0xFF or self.boot_failures > 0:
+            self.boot_failures = max(0, self.boot_failures - 1)
+            self.port.line("ERR %d" % len(image))
+            return
+        self.image = image
+        if image[:6] == b"TRPMAF":
+            self.firmware = image[6]
+        self.boot = False
+        self.port.line("OK %d" % len(image))
+
     # --- commands ---------------------------------------------------------------------------
 
     def handle(self, command):
@@ -445,6 +473,9 @@ class Module:
                 threading.Thread(target=self.stream, daemon=True).start()
         elif command == "XRECEVD":
             self.acknowledged += 1
+        elif command == "XGOBOOT":
+            port.line("Ready3")
+            self.boot = True
         elif command == "XSTPSTR":
             self.streaming = False
             time.sleep(0.15)
@@ -454,6 +485,9 @@ class Module:
 
     def run(self):
         while True:
+            if self.boot:
+                self.take_image()
+                continue
             first = self.port.read(1)
             if first != b"X":
                 continue
@@ -474,6 +508,8 @@ def main():
                         help="the ECU's identifiers: 11-bit (7E0/7E8) or 29-bit (18DA10F1/18DAF110)")
     parser.add_argument("--ecu-kbps", type=int, choices=[500, 250], default=500,
                         help="the car's CAN bus speed")
+    parser.add_argument("--boot-failures", type=int, default=0,
+                        help="how many firmware images the bootloader rejects before it takes one")
     options = parser.parse_args()
 
     master, slave = os.openpty()
@@ -493,7 +529,7 @@ def main():
     signal.signal(signal.SIGINT, stop)
     sys.stdout.write("Mx2 stand-in on %s (%s)\n" % (options.link, os.ttyname(slave)))
     sys.stdout.flush()
-    Module(Port(master), options.firmware, Ecu(options.ecu_ids, options.ecu_kbps)).run()
+    Module(Port(master), options.firmware, Ecu(options.ecu_ids, options.ecu_kbps), options.boot_failures).run()
 
 
 if __name__ == "__main__":

@@ -30,6 +30,8 @@ namespace TorbeZa.Tests
 
         public App()
         {
+            // The program runs from its own folder.
+            Environment.CurrentDirectory = Application.StartupPath;
             closer.Interval = 50;
             closer.Tick += close_message_boxes;
             closer.Start();
