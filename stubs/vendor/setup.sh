@@ -3,21 +3,21 @@
 # names to 127.0.0.1 in /etc/hosts, makes a self-signed certificate for both names and has the
 # system and Mono trust it, puts the firmware files (TRPMAF_V1..V5.dalrirel) in the download
 # folder, and starts the servers unless they already run. Needs root.
-# The servers keep their files in /tmp/mx2-vendor: site/Downloads/ and mail/.
+# The servers keep their certificate and files in /tmp/mx2-vendor: site/Downloads/ and mail/.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 folder=/tmp/mx2-vendor
-mkdir -p "$here/bin" "$folder/site/Downloads" "$folder/mail"
+mkdir -p "$folder/site/Downloads" "$folder/mail"
 for name in downloads.mx2-tuning.example smtp.gmail.com; do
     grep -q " $name\$" /etc/hosts || echo "127.0.0.1 $name" >> /etc/hosts
 done
-if [ ! -f "$here/bin/vendor.crt" ]; then
+if [ ! -f "$folder/vendor.crt" ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Mx2 vendor stand-in" \
         -addext "subjectAltName=DNS:downloads.mx2-tuning.example,DNS:smtp.gmail.com" \
-        -keyout "$here/bin/vendor.key" -out "$here/bin/vendor.crt" 2>/dev/null
+        -keyout "$folder/vendor.key" -out "$folder/vendor.crt" 2>/dev/null
 fi
-if ! cmp -s "$here/bin/vendor.crt" /usr/local/share/ca-certificates/mx2-vendor-stand-in.crt; then
-    cp "$here/bin/vendor.crt" /usr/local/share/ca-certificates/mx2-vendor-stand-in.crt
+if ! cmp -s "$folder/vendor.crt" /usr/local/share/ca-certificates/mx2-vendor-stand-in.crt; then
+    cp "$folder/vendor.crt" /usr/local/share/ca-certificates/mx2-vendor-stand-in.crt
     update-ca-certificates >/dev/null 2>&1
 fi
 for version in 1 2 3 4 5; do
@@ -28,7 +28,7 @@ sys.stdout.buffer.write(b'TRPMAF' + bytes([13, $version]) + bytes(random.randran
 " > "$folder/site/Downloads/TRPMAF_V$version.dalrirel"
 done
 if ! python3 -c "import socket; socket.create_connection(('127.0.0.1', 587), 1).close()" 2>/dev/null; then
-    nohup python3 "$here/vendor_servers.py" "$folder" "$here/bin/vendor.crt" "$here/bin/vendor.key" \
+    nohup python3 "$here/vendor_servers.py" "$folder" "$folder/vendor.crt" "$folder/vendor.key" \
         > "$folder/servers.log" 2>&1 &
     for i in $(seq 50); do
         python3 -c "import socket; socket.create_connection(('127.0.0.1', 587), 1).close()" 2>/dev/null && break

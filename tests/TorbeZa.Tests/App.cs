@@ -41,6 +41,15 @@ namespace TorbeZa.Tests
             pump();
         }
 
+        /// <summary>Starts the program and lets timer1's scan find the module.</summary>
+        public static App connected()
+        {
+            App app = new App();
+            app.tick();
+            Assert.Equal(1, app.form.DALRIREL_Device);
+            return app;
+        }
+
         public T get<T>(string name)
         {
             return (T)typeof(Form1).GetField(name, any).GetValue(form);

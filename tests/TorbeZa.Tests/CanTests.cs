@@ -14,9 +14,7 @@ namespace TorbeZa.Tests
     {
         static App can_tools()
         {
-            App app = new App();
-            app.tick();
-            Assert.Equal(1, app.form.DALRIREL_Device);
+            App app = App.connected();
             app.form.device_type = "V4";
             app.can.Show();
             app.pump();

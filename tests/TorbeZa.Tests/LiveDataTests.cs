@@ -17,9 +17,7 @@ namespace TorbeZa.Tests
         static App connected()
         {
             File.Delete(temp_log);
-            App app = new App();
-            app.tick();
-            Assert.Equal(1, app.form.DALRIREL_Device);
+            App app = App.connected();
             app.give_chart_its_areas();
             return app;
         }

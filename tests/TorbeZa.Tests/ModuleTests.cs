@@ -11,15 +11,6 @@ namespace TorbeZa.Tests
     /// <summary>The module jobs, run from the program's start against the module stand-in.</summary>
     public class ModuleTests
     {
-        /// <summary>Starts the program and lets timer1's scan find the module.</summary>
-        static App connected()
-        {
-            App app = new App();
-            app.tick();
-            Assert.Equal(1, app.form.DALRIREL_Device);
-            return app;
-        }
-
         static double flow(App app, int row)
         {
             return Convert.ToDouble(app.grid.Rows[row].Cells[1].Value);
@@ -29,7 +20,7 @@ namespace TorbeZa.Tests
         public void start_finds_the_module_and_reads_the_primary_table()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 Assert.Equal(Module.link, app.get<string>("new_port"));
                 Assert.Equal("Device ID number is 11223344", app.text("label17"));
@@ -82,7 +73,7 @@ namespace TorbeZa.Tests
         public void a_factory_table_programmed_with_mode_and_ignore_below_reads_back()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 app.get<ComboBox>("comboBox2").SelectedIndex = 0;
                 app.get<ToolStripComboBox>("toolStripComboBox1").SelectedIndex = 2;
@@ -113,7 +104,7 @@ namespace TorbeZa.Tests
         public void copy_to_all_programs_all_three_tables()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 app.get<ComboBox>("comboBox3").SelectedIndex = 3;
                 app.get<ComboBox>("comboBox2").SelectedIndex = 4;
@@ -140,7 +131,7 @@ namespace TorbeZa.Tests
                 Assert.True(app.said("No Mx2 device connected or device is busy streaming data"));
             }
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 app.get<ToolStripTextBox>("toolStripTextBox1").Text = "12.5";
                 app.click("toolStripButton20");
@@ -156,7 +147,7 @@ namespace TorbeZa.Tests
         public void scaling_by_duct_size_and_by_factor()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 double before = flow(app, 50);
                 app.get<TextBox>("textBox6").Text = "4";
@@ -189,7 +180,7 @@ namespace TorbeZa.Tests
         public void header_double_click_switches_types_and_dual_output_follows()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 MethodInfo double_click = typeof(DataGridView).GetMethod("OnColumnHeaderMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 DataGridViewCellMouseEventArgs header = new DataGridViewCellMouseEventArgs(0, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0));
@@ -222,7 +213,7 @@ namespace TorbeZa.Tests
         public void faults_are_decoded_and_cleared()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 ToolStripSplitButton faults = app.get<ToolStripSplitButton>("toolStripSplitButton3");
                 app.click("toolStripSplitButton3");
@@ -245,7 +236,7 @@ namespace TorbeZa.Tests
         public void actual_or_calculated_hz_id_and_firmware()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 app.click("label6");
                 Assert.Equal("Showing actual Hz", app.text("textBox2"));
@@ -270,7 +261,7 @@ namespace TorbeZa.Tests
         public void bridge_io_and_stopping_the_module_stream()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 app.get<TabControl>("tabControl1").SelectedIndex = 1;
                 app.click("button3");
@@ -289,7 +280,7 @@ namespace TorbeZa.Tests
         public void wideband_inputs_from_the_tuning_form()
         {
             using (Module module = new Module())
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 app.get<ToolStripComboBox>("toolStripComboBox1").SelectedIndex = 4;
                 app.pump();
@@ -308,7 +299,7 @@ namespace TorbeZa.Tests
                 Assert.True(module.got("XNONAEM"));
             }
             using (Module module = new Module("--firmware 5"))
-            using (App app = connected())
+            using (App app = App.connected())
             {
                 app.get<ToolStripComboBox>("toolStripComboBox1").SelectedIndex = 4;
                 app.pump();

@@ -21,9 +21,7 @@ namespace TorbeZa.Tests
 
         static App connected()
         {
-            App app = new App();
-            app.tick();
-            Assert.Equal(1, app.form.DALRIREL_Device);
+            App app = App.connected();
             app.get<TabControl>("tabControl1").SelectedIndex = 1;
             app.pump();
             return app;
