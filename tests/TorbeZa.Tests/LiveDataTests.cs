@@ -43,6 +43,8 @@ namespace TorbeZa.Tests
                 app.click("toolStripButton8");
                 Assert.True(module.got("XSNDSTR"));
                 Assert.Equal(1, app.get<int>("stream"));
+                // Clearing the chart ends at Mono's Points.Clear.
+                Assert.True(app.said("E89"));
                 app.receive();
                 assert_first_frame(app);
                 Assert.Equal("1", app.text("label10"));

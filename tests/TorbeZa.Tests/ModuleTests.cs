@@ -286,6 +286,8 @@ namespace TorbeZa.Tests
                 app.pump();
                 Form tuning = (Form)typeof(Form1).GetField("form3", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 Assert.True(tuning.Visible);
+                app.click("toolStripButton11");
+                Assert.Equal("Tuning Mode", app.get<ToolStripComboBox>("toolStripComboBox1").Text);
                 CheckBox innovate = (CheckBox)tuning.Controls["checkBox1"];
                 CheckBox aem = (CheckBox)tuning.Controls["checkBox2"];
                 innovate.Checked = true;
