@@ -19,6 +19,9 @@ fi
 if ! cmp -s "$folder/vendor.crt" /usr/local/share/ca-certificates/mx2-vendor-stand-in.crt; then
     cp "$folder/vendor.crt" /usr/local/share/ca-certificates/mx2-vendor-stand-in.crt
     update-ca-certificates >/dev/null 2>&1
+    # Mono keeps its own copy of the trusted certificates; a replaced file is not synced by
+    # update-ca-certificates' hook.
+    cert-sync --quiet /etc/ssl/certs/ca-certificates.crt >/dev/null 2>&1
 fi
 for version in 1 2 3 4 5; do
     python3 -c "
