@@ -314,8 +314,9 @@ namespace TorbeZa
             {
                 if (data_lines.Count > data_lines_count_old)
                 {
-                    // Runs on the worker thread but writes to a form control.
-                    form2.textBox4.AppendText(data_lines[data_lines.Count - 1] + "\r\n");
+                    // The text box belongs to the UI thread, so the line is handed to it there.
+                    string newest = data_lines[data_lines.Count - 1] + "\r\n";
+                    form2.textBox4.BeginInvoke(new MethodInvoker(delegate { form2.textBox4.AppendText(newest); }));
                     data_lines_count_old = data_lines.Count;
                 }
             }

@@ -483,8 +483,6 @@ namespace TorbeZa
                         serialPort1.Write("XGETCA3");
                         MAF = 3;
                         verify = 1;
-                        clear_buffers();
-                        
                         receive_data();
                         clear_buffers();
                         // After the checks the scaling state and the three scale boxes go back to
