@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds and starts the program with its stand-ins: the Mx2 module on /dev/ttyUSB0
-# (stubs/Mx2Device). Under Xvfb when there is no display.
+# (stubs/Mx2Device), and through env.sh the vendor servers and the bootloader communicator.
+# Under Xvfb when there is no display.
 set -e
 source "$(dirname "$0")/env.sh"
 cd "$top"
