@@ -17,35 +17,43 @@ namespace TorbeZa
     {
         public void can_status_report()
         {
-            // The port is configured and opened only when it is closed. The loop below spins until
-            // IsOpen reports true.
-            if (!serialPort1.IsOpen)//make sure the port is open next
+            try
             {
-                serialPort1.ReadBufferSize = 16384;
-                serialPort1.ReadTimeout = 3000;
-                serialPort1.WriteTimeout = 2000;
-                serialPort1.BaudRate = baud_rate;
-                serialPort1.PortName = new_port;
-                serialPort1.Open();
-                while (!(serialPort1.IsOpen == true));
-            }
+                // The port is configured and opened only when it is closed. The loop below spins
+                // until IsOpen reports true.
+                if (!serialPort1.IsOpen)//make sure the port is open next
+                {
+                    serialPort1.ReadBufferSize = 16384;
+                    serialPort1.ReadTimeout = 3000;
+                    serialPort1.WriteTimeout = 2000;
+                    serialPort1.BaudRate = baud_rate;
+                    serialPort1.PortName = new_port;
+                    serialPort1.Open();
+                    while (!(serialPort1.IsOpen == true));
+                }
 
-            // Stale bytes are cleared first so that the four ReadLine calls below line up with the
-            // reply to XRXFLAG.
-            clear_buffers();
-            // Send XRXFLAG once
-            serialPort1.Write("XRXFLAG");
-            // Expect back.
-            form2.textBox4.AppendText("CAN interrupt code register = " + serialPort1.ReadLine() +"\r\n");
-            // The module replies with four lines in a fixed order: code, flag, overflow and error
-            // count. A missing line throws a TimeoutException after ReadTimeout (3000 ms).
-            form2.textBox4.AppendText("CAN interrupt flag register = " + serialPort1.ReadLine() + "\r\n");
-            form2.textBox4.AppendText("CAN C1RXOVF1 register = " + serialPort1.ReadLine() + "\r\n");
-            form2.textBox4.AppendText("CAN Error Count Register = " + serialPort1.ReadLine() + "\r\n");
+                // Stale bytes are cleared first so that the four ReadLine calls below line up with
+                // the reply to XRXFLAG.
+                clear_buffers();
+                // Send XRXFLAG once
+                serialPort1.Write("XRXFLAG");
+                // Expect back.
+                form2.textBox4.AppendText("CAN interrupt code register = " + serialPort1.ReadLine() +"\r\n");
+                // The module replies with four lines in a fixed order: code, flag, overflow and
+                // error count. A missing line throws a TimeoutException after ReadTimeout (3000 ms).
+                form2.textBox4.AppendText("CAN interrupt flag register = " + serialPort1.ReadLine() + "\r\n");
+                form2.textBox4.AppendText("CAN C1RXOVF1 register = " + serialPort1.ReadLine() + "\r\n");
+                form2.textBox4.AppendText("CAN Error Count Register = " + serialPort1.ReadLine() + "\r\n");
                 
-            // The port is closed after each report, so the next caller reopens it with its own
-            // settings.
-            serialPort1.Close();
+                // The port is closed after each report, so the next caller reopens it with its own
+                // settings.
+                serialPort1.Close();
+            }
+            catch (Exception ex)
+            {
+                if (serialPort1.IsOpen) { serialPort1.Close(); }
+                MessageBox.Show(ex.Message, "E95", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
 
         }
 
@@ -138,10 +146,8 @@ namespace TorbeZa
                     change_output_maf_type();
                 }
             }
-            // textBox2 is overwritten twice below, so only the last message remains visible.
             textBox2.Text = "Table populated with GM LT1 factory values";
             textBox6.Text = "4";
-            textBox2.Text = "No Mx2 device connected";
 
         }
 
@@ -243,8 +249,9 @@ namespace TorbeZa
                     {
                         // With only one line, the text is split again on whitespace, so values
                         // separated by spaces or tabs on a single row still paste as several
-                        // cells.
-                        lines = s.Split(null);
+                        // cells. Empty entries, such as the line break that ends a cell copied
+                        // from a spreadsheet, are dropped here too.
+                        lines = s.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                     }
 
 
@@ -259,10 +266,10 @@ namespace TorbeZa
                         int sel_cells = 0;
                         if (dataGridView1.SelectedCells.Count > 1)
                         {
-                            // This assumes a contiguous single-column selection whose current cell
-                            // is its last row. For example, with the current row at 9 and 5 cells
-                            // selected, the paste starts at row 5.
-                            sel_cells = dataGridView1.CurrentCell.RowIndex - (dataGridView1.SelectedCells.Count - 1);
+                            // The paste starts at the top row of the selection, whichever way it
+                            // was dragged. For example, with rows 5 to 9 selected, the paste
+                            // starts at row 5.
+                            sel_cells = dataGridView1.SelectedCells.Cast<DataGridViewCell>().Min(cell => cell.RowIndex);
                         }
                         else
                         {
@@ -339,7 +346,7 @@ namespace TorbeZa
                             int sel_cells = 0;
                             if (dataGridView1.SelectedCells.Count > 1)
                             {
-                                sel_cells = dataGridView1.CurrentCell.RowIndex - (dataGridView1.SelectedCells.Count - 1);
+                                sel_cells = dataGridView1.SelectedCells.Cast<DataGridViewCell>().Min(cell => cell.RowIndex);
                             }
                             else
                             {
@@ -404,7 +411,7 @@ namespace TorbeZa
                             int sel_cells = 0;
                             if (dataGridView1.SelectedCells.Count > 1)
                             {
-                                sel_cells = dataGridView1.CurrentCell.RowIndex - (dataGridView1.SelectedCells.Count - 1);
+                                sel_cells = dataGridView1.SelectedCells.Cast<DataGridViewCell>().Min(cell => cell.RowIndex);
                             }
                             else
                             {
@@ -708,9 +715,9 @@ namespace TorbeZa
                 if (dataGridView1.Rows[e.RowIndex].IsNewRow) { return; }
                 string column_head = dataGridView1.Columns[e.ColumnIndex].HeaderText;
 
-                // This reads the committed value of the current cell, not the text being typed, so
-                // an empty existing cell cancels the edit.
-                if (dataGridView1.CurrentCell.Value == null)
+                // This reads the text being typed, so an edit that leaves the cell empty is
+                // cancelled.
+                if (e.FormattedValue.ToString() == "")
                 {
                     System.Windows.Forms.MessageBox.Show("Cell must not be empty");
                     e.Cancel = true;
@@ -742,14 +749,14 @@ namespace TorbeZa
                 }
                 else
                 {
-                    for (int i = 0; i < dataGridView1.CurrentCell.Value.ToString().Length; i++)
+                    for (int i = 0; i < e.FormattedValue.ToString().Length; i++)
                     {
-                        // The same XOR digit test as the grams/sec branch, applied here to the
-                        // cell's current value rather than to e.FormattedValue.
-                        if ((dataGridView1.CurrentCell.Value.ToString()[i] ^ '0') > 9)
+                        // The same XOR digit test as the grams/sec branch, applied to the text
+                        // being typed.
+                        if ((e.FormattedValue.ToString()[i] ^ '0') > 9)
                         {
 
-                            if (dataGridView1.CurrentCell.Value.ToString()[i].Equals(','))
+                            if (e.FormattedValue.ToString()[i].Equals(','))
                             {
                                 if (!e.Cancel)
                                 {
@@ -759,11 +766,11 @@ namespace TorbeZa
                             }
                             // Frequency and millivolt cells hold whole numbers, so a '.' cancels
                             // the edit here, unlike the grams/sec column.
-                            if (dataGridView1.CurrentCell.Value.ToString()[i].Equals('.'))
+                            if (e.FormattedValue.ToString()[i].Equals('.'))
                             {
                                 if (!e.Cancel)
                                 {
-                                    System.Windows.Forms.MessageBox.Show(dataGridView1.CurrentCell.Value.ToString() + "\r\nEnter only whole numbers with no decimal symbol '.' for frequency or millivolt values");
+                                    System.Windows.Forms.MessageBox.Show(e.FormattedValue.ToString() + "\r\nEnter only whole numbers with no decimal symbol '.' for frequency or millivolt values");
                                 }
                                 e.Cancel = true;
                             }
@@ -811,8 +818,15 @@ namespace TorbeZa
                 // also matches "V1" to "V5" anywhere in the folder names.
                 firmware_version = hex_file_name;
 
-                File.Copy(hex_file_name, up_firmware, true);          
-                button26.Enabled = true;
+                try
+                {
+                    File.Copy(hex_file_name, up_firmware, true);          
+                    button26.Enabled = true;
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "E94", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
             }
         }
 
@@ -870,7 +884,8 @@ namespace TorbeZa
                                 // and 83 and above is V5. The check applies only in manual mode.
                                 if (serial_number_position < 55)
                                 {
-                                    if (firmware_version.Contains("V2") | firmware_version.Contains("v2") | firmware_version.Contains("V3") | firmware_version.Contains("v3"))
+                                    if (firmware_version.Contains("V2") | firmware_version.Contains("v2") | firmware_version.Contains("V3") | firmware_version.Contains("v3")
+                                        | firmware_version.Contains("V4") | firmware_version.Contains("v4") | firmware_version.Contains("V5") | firmware_version.Contains("v5"))
                                     {
                                         textBox1.Text = "Selected file does not match module version\r\n\nUse a TRPMAF_V1.dalrirel file\r\n";
                                         select_version = 0;
@@ -878,7 +893,8 @@ namespace TorbeZa
                                 }
                                 if (serial_number_position > 54 && serial_number_position < 61)
                                 {
-                                    if (firmware_version.Contains("V1") | firmware_version.Contains("v1") | firmware_version.Contains("V3") | firmware_version.Contains("v3"))
+                                    if (firmware_version.Contains("V1") | firmware_version.Contains("v1") | firmware_version.Contains("V3") | firmware_version.Contains("v3")
+                                        | firmware_version.Contains("V4") | firmware_version.Contains("v4") | firmware_version.Contains("V5") | firmware_version.Contains("v5"))
                                     {
                                         textBox1.Text = "Selected file does not match module version\r\n\nUse a TRPMAF_V2.dalrirel file\r\n";
                                         select_version = 0;
@@ -887,7 +903,8 @@ namespace TorbeZa
                                 }
                                 if (serial_number_position > 60 && serial_number_position < 74)
                                 {
-                                    if (firmware_version.Contains("V1") | firmware_version.Contains("v1") | firmware_version.Contains("V2") | firmware_version.Contains("v2"))
+                                    if (firmware_version.Contains("V1") | firmware_version.Contains("v1") | firmware_version.Contains("V2") | firmware_version.Contains("v2")
+                                        | firmware_version.Contains("V4") | firmware_version.Contains("v4") | firmware_version.Contains("V5") | firmware_version.Contains("v5"))
                                     {
                                         textBox1.Text = "Selected file does not match module version\r\n\nUse a TRPMAF_V3.dalrirel file\r\n";
                                         select_version = 0;
@@ -895,11 +912,10 @@ namespace TorbeZa
                                 }
                                 if (serial_number_position > 73 && serial_number_position < 83)
                                 {
-                                    // For V4 and V5 modules, a file name containing any earlier
-                                    // version tag is rejected, but a file with no version tag
-                                    // passes.
+                                    // For every module, a file name containing any other version
+                                    // tag is rejected, but a file with no version tag passes.
                                     if (firmware_version.Contains("V1") | firmware_version.Contains("v1") | firmware_version.Contains("V2") | firmware_version.Contains("v2") 
-                                        | firmware_version.Contains("V3") | firmware_version.Contains("v3"))
+                                        | firmware_version.Contains("V3") | firmware_version.Contains("v3") | firmware_version.Contains("V5") | firmware_version.Contains("v5"))
                                     {
                                         textBox1.Text = "Selected file does not match module version\r\n\nUse a TRPMAF_V4.dalrirel file\r\n";
                                         select_version = 0;
@@ -922,10 +938,11 @@ namespace TorbeZa
                             if (select_version == 1)
                             {
                                 // XGOBOOT asks the module to enter its bootloader. The loop spins
-                                // until any byte arrives, and only the exact reply "Ready3"
-                                // continues.
+                                // until any byte arrives or ReadTimeout has passed, and only the
+                                // exact reply "Ready3" continues.
                                 serialPort1.Write("XGOBOOT");
-                                do { } while (serialPort1.BytesToRead == 0);
+                                DateTime boot_request = DateTime.Now;
+                                do { } while (serialPort1.BytesToRead == 0 && (DateTime.Now - boot_request).TotalMilliseconds < serialPort1.ReadTimeout);
                                 if (serialPort1.ReadLine()=="Ready3") 
                                 {
                                     clear_buffers();
@@ -994,7 +1011,7 @@ namespace TorbeZa
             if (File.Exists(up_firmware))
             {
                 textBox5.Text = "Updating device firmware ";
-                while (i < 4 && !successful)
+                while (i < 3 && !successful)
                 {
                     try
                     {
@@ -1012,11 +1029,12 @@ namespace TorbeZa
 
 
 
-                        // Both output streams are read only after the process exits. Success is
-                        // judged from the text the tool printed.
-                        process.WaitForExit();
+                        // Both output streams are read while the tool runs, so it never waits on a
+                        // full pipe. Success is judged from the text the tool printed.
+                        var error_reader = process.StandardError.ReadToEndAsync();
                         string output = process.StandardOutput.ReadToEnd();
-                        string error = process.StandardError.ReadToEnd();
+                        process.WaitForExit();
+                        string error = error_reader.Result;
                         int exitCode = process.ExitCode;
                         textBox1.AppendText(output);
                         textBox1.AppendText("\r\n" + error);
@@ -1055,7 +1073,6 @@ namespace TorbeZa
 
                         else if (i < 3)
                         {
-                            i++;
                             textBox5.Text = ".....retrying";
                         }
 
@@ -1176,6 +1193,10 @@ namespace TorbeZa
             }
             catch (Exception error)
             {
+                if (serialPort1.IsOpen)
+                {
+                    serialPort1.Close();
+                }
                 System.Windows.Forms.MessageBox.Show(error.Message, "E7", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }

@@ -168,9 +168,10 @@ namespace TorbeZa
                         // it accepted, and that echo, not the selection, is what gets reported.
                         tx_byte[0] = (byte)toolStripComboBox1.SelectedIndex;
                         serialPort1.Write(tx_byte, 0, 1);
-                        // This waits for the echo with no timeout of its own, since the spin does
-                        // not honour ReadTimeout.
-                        do { }while (serialPort1.BytesToRead == 0);
+                        // This waits for the echo for at most ReadTimeout; without it, ReadByte
+                        // times out into E10.
+                        DateTime mode_request = DateTime.Now;
+                        do { }while (serialPort1.BytesToRead == 0 && (DateTime.Now - mode_request).TotalMilliseconds < serialPort1.ReadTimeout);
                         new_mode = serialPort1.ReadByte();
 
                         if (new_mode == 0) { textBox2.AppendText("Device set to Dual MAF Add mode \r\n"); }
@@ -193,7 +194,8 @@ namespace TorbeZa
                         serialPort1.Write(wr_byte, 0, 1);
                         wr_byte[0] = upper_byte;
                         serialPort1.Write(wr_byte, 0, 1);
-                        do { } while (serialPort1.BytesToRead < 2);
+                        DateTime offset_request = DateTime.Now;
+                        do { } while (serialPort1.BytesToRead < 2 && (DateTime.Now - offset_request).TotalMilliseconds < serialPort1.ReadTimeout);
                         lower_byte = (byte)serialPort1.ReadByte();
                         upper_byte = (byte)serialPort1.ReadByte();
                         off_Hz = (upper_byte << 8 | lower_byte);
@@ -382,7 +384,8 @@ namespace TorbeZa
 
                 // The device answers with its received-byte count, high byte first. 404 means both
                 // 101-row columns arrived: 2 × 101 × 2.
-                do { } while (serialPort1.BytesToRead == 0);
+                DateTime count_request = DateTime.Now;
+                do { } while (serialPort1.BytesToRead == 0 && (DateTime.Now - count_request).TotalMilliseconds < serialPort1.ReadTimeout);
                 var byte_received = serialPort1.ReadByte();
                 Int32 byte_received2 = serialPort1.ReadByte();
                 Int32 byte_received3 = byte_received << 8 | byte_received2;
@@ -529,9 +532,10 @@ namespace TorbeZa
                 }
                 // Block until at least 405 bytes have arrived: 101 two-byte output values make
                 // 202, 101 two-byte input values make another 202, and one more byte is the mode.
-                // The loop has no timeout of its own, so a device that sends less keeps the UI
-                // thread spinning here.
-                do { } while (serialPort1.BytesToRead < 405);
+                // A device that has sent less when ReadTimeout has passed ends the read in E13.
+                DateTime table_request = DateTime.Now;
+                do { } while (serialPort1.BytesToRead < 405 && (DateTime.Now - table_request).TotalMilliseconds < serialPort1.ReadTimeout);
+                if (serialPort1.BytesToRead < 405) { throw new TimeoutException(); }
                 // Exactly one pass is intended. The 404 table bytes are consumed inside, and the
                 // trailing mode, Ignore Below and type bytes are left for the verify == 0 block,
                 // which reads them after the loop.
@@ -600,10 +604,8 @@ namespace TorbeZa
                         || (output_table_type == 1 && input_table_type == 1 && comboBox3.SelectedIndex == 3))
                     {
 
-                        // error is reset before the column 0 pass. A column 1 mismatch only leaves
-                        // the yellow background and its messages, so update_table reports
-                        // "Success!" unless column 0 itself fails.
-                        error = 0;
+                        // error keeps the column 1 count, so a mismatch in either column stops
+                        // update_table from reporting "Success!".
                         for (int i = 0; i < 101; i++)
                         {
                             upper_byte = serialPort1.ReadByte();
@@ -658,7 +660,6 @@ namespace TorbeZa
                         || (output_table_type == 2 && comboBox3.SelectedIndex == 2)
                         || (output_table_type == 2 && input_table_type == 2 && comboBox3.SelectedIndex == 3))
                     {
-                        error = 0;
                         for (int i = 0; i < 101; i++)
                         {
                             upper_byte = serialPort1.ReadByte();
@@ -863,6 +864,8 @@ namespace TorbeZa
             catch (Exception exc)
             {
                 verify = 0;
+                // A read that failed is not a verified table.
+                error++;
                 clear_buffers();
                 serialPort1.Close();
                 MessageBox.Show( exc.Message, "E13",

@@ -169,9 +169,10 @@ def can_lines(can_id, data):
 
 
 class Module:
-    def __init__(self, port, firmware, ecu, boot_failures):
+    def __init__(self, port, firmware, ecu, boot_failures, table_bytes=None):
         self.port = port
         self.firmware = firmware
+        self.table_bytes = table_bytes
         self.boot = False
         self.boot_failures = boot_failures
         self.image = b""
@@ -208,7 +209,7 @@ class Module:
                        self.input_type, self.output_type])
         if self.output_type == 2 and self.firmware > 11:
             data.append(self.dual_out)
-        self.port.write(bytes(data))
+        self.port.write(bytes(data[:self.table_bytes]))
 
     def receive_table(self, number):
         self.port.line("Ready%d" % number)
@@ -510,6 +511,8 @@ def main():
                         help="the car's CAN bus speed")
     parser.add_argument("--boot-failures", type=int, default=0,
                         help="how many firmware images the bootloader rejects before it takes one")
+    parser.add_argument("--table-bytes", type=int, default=None,
+                        help="how many bytes of each table reply reach the program (a cut link)")
     options = parser.parse_args()
 
     master, slave = os.openpty()
@@ -529,7 +532,8 @@ def main():
     signal.signal(signal.SIGINT, stop)
     sys.stdout.write("Mx2 stand-in on %s (%s)\n" % (options.link, os.ttyname(slave)))
     sys.stdout.flush()
-    Module(Port(master), options.firmware, Ecu(options.ecu_ids, options.ecu_kbps), options.boot_failures).run()
+    Module(Port(master), options.firmware, Ecu(options.ecu_ids, options.ecu_kbps), options.boot_failures,
+           options.table_bytes).run()
 
 
 if __name__ == "__main__":

@@ -6,7 +6,8 @@ which can't be had here. env.sh links it on PATH under the exact name the progra
 
 It opens the port, sends the artifact to the module in boot mode ("BL", the length in 4 bytes
 high first, the image, its 8-bit sum), waits for the module's answer and prints its lines; the
-fourth is "Firmware update complete " only when the module took the whole image.
+fourth is "Firmware update complete " only when the module took the whole image. Its progress,
+a line for each 64-byte block sent, goes to standard error.
 """
 import os
 import select
@@ -31,8 +32,12 @@ def main():
     termios.tcflush(port, termios.TCIOFLUSH)
     print("Sending %s, %d bytes" % (artifact, len(image)))
     data = b"BL" + len(image).to_bytes(4, "big") + image + bytes([sum(image) & 0xFF])
+    sent, total = 0, len(data)
     while data:
-        data = data[os.write(port, data):]
+        written = os.write(port, data[:64])
+        data, sent = data[written:], sent + written
+        sys.stderr.write("Sent %d of %d bytes\n" % (sent, total))
+        sys.stderr.flush()
     answer = b""
     while not answer.endswith(b"\n"):
         ready, _, _ = select.select([port], [], [], timeout)

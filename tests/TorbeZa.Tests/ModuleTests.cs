@@ -97,6 +97,24 @@ namespace TorbeZa.Tests
                 }
                 Assert.Equal("Dual MAF Subtract", app.get<ToolStripComboBox>("toolStripComboBox1").Text);
                 Assert.Equal("250", app.get<ToolStripTextBox>("toolStripTextBox1").Text);
+
+                // A g/s value below zero does not read back; only column 1 differs.
+                app.grid.Rows[0].Cells[1].Value = -1.0;
+                app.click("toolStripButton20");
+                log = app.text("textBox2");
+                Assert.Contains("Verification failed", log);
+                Assert.DoesNotContain("Success!", log);
+            }
+        }
+
+        [Fact]
+        public void a_cut_table_reply_ends_in_an_error()
+        {
+            using (Module module = new Module("--table-bytes 300"))
+            using (App app = App.connected())
+            {
+                Assert.True(app.said("E13"));
+                Assert.False(app.form.serialPort1.IsOpen);
             }
         }
 

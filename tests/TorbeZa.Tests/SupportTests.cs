@@ -103,6 +103,19 @@ namespace TorbeZa.Tests
                 Assert.False(File.Exists(image));
                 Assert.Contains("Device firmware version is 13", app.text("textBox1"));
             }
+            // A larger image: the communicator's progress is more than a pipe holds.
+            byte[] large = new byte[256 * 1024];
+            new Random(1).NextBytes(large);
+            System.Text.Encoding.ASCII.GetBytes("TRPMAF").CopyTo(large, 0);
+            large[6] = 14;
+            File.WriteAllBytes(image, large);
+            using (Module module = new Module())
+            using (App app = connected())
+            {
+                flash_behind_the_registration_check(app);
+                Assert.Equal("Update complete ", app.text("textBox5"));
+                Assert.Contains("Device firmware version is 14", app.text("textBox1"));
+            }
         }
 
         [Fact]

@@ -92,6 +92,54 @@ namespace TorbeZa.Tests
                 app.click("toolStripButton4");
                 Assert.True(app.said("E3: Paste operation failed"));
                 Assert.Equal(5.0, (double)grid.Rows[0].Cells[1].Value);
+
+                // A cell copied from a spreadsheet ends with a line break.
+                app.messages.Clear();
+                grid.CurrentCell = grid.Rows[40].Cells[1];
+                Clipboard.SetText("12.5\r\n");
+                app.click("toolStripButton4");
+                Assert.Equal(12.5, (double)grid.Rows[40].Cells[1].Value);
+                Assert.False(app.said("E3"));
+
+                // Rows selected from the top down take the values from their top row on.
+                grid.CurrentCell = grid.Rows[10].Cells[1];
+                for (int row = 11; row < 15; row++)
+                {
+                    grid.Rows[row].Cells[1].Selected = true;
+                }
+                Clipboard.SetText("1\n2\n3\n4\n5");
+                app.click("toolStripButton4");
+                Assert.Equal(1.0, (double)grid.Rows[10].Cells[1].Value);
+                Assert.Equal(5.0, (double)grid.Rows[14].Cells[1].Value);
+                Assert.Equal(9.0, (double)grid.Rows[9].Cells[1].Value);
+            }
+        }
+
+        static void type(App app, int row, int column, string text)
+        {
+            DataGridView grid = app.grid;
+            grid.CurrentCell = grid.Rows[row].Cells[column];
+            grid.BeginEdit(false);
+            grid.EditingControl.Text = text;
+            grid.CurrentCell = grid.Rows[row + 1].Cells[column];
+            app.pump();
+        }
+
+        [Fact]
+        public void typed_values_are_checked_as_they_are_typed()
+        {
+            using (App app = new App())
+            {
+                app.get<ComboBox>("comboBox2").SelectedIndex = 0;
+                app.grid.Rows[5].Cells[1].Value = null;
+                type(app, 5, 1, "12.5");
+                Assert.False(app.said("Cell must not be empty"));
+                Assert.Equal("12.5", app.grid.Rows[5].Cells[1].Value.ToString());
+
+                string hz = app.grid.Rows[5].Cells[0].Value.ToString();
+                type(app, 5, 0, "1.5");
+                Assert.True(app.said("Enter only whole numbers"));
+                Assert.Equal(hz, app.grid.Rows[5].Cells[0].Value.ToString());
             }
         }
 
