@@ -224,22 +224,28 @@ namespace TorbeZa
                 form2.Show();
                 form2.textBox4.Clear();
 
-                // This handler has no try/catch, so a port open or read failure here propagates
-                // out of the click handler.
-                if (!serialPort1.IsOpen)
+                try
                 {
-                    serialPort1.ReadBufferSize = 16384;
-                    serialPort1.ReadTimeout = 3000;
-                    serialPort1.WriteTimeout = 2000;
-                    serialPort1.BaudRate = baud_rate;
-                    serialPort1.PortName = new_port;
-                    serialPort1.Open();
-                    while (!serialPort1.IsOpen) { }
+                    if (!serialPort1.IsOpen)
+                    {
+                        serialPort1.ReadBufferSize = 16384;
+                        serialPort1.ReadTimeout = 3000;
+                        serialPort1.WriteTimeout = 2000;
+                        serialPort1.BaudRate = baud_rate;
+                        serialPort1.PortName = new_port;
+                        serialPort1.Open();
+                        while (!serialPort1.IsOpen) { }
+                    }
+                    clear_buffers();
+                    serialPort1.Write("XGETKPS");
+                    string tbx = serialPort1.ReadLine();
+                    form2.textBox4.Text = "CAN bus speed is currently set to " + tbx + " kps\n";
                 }
-                clear_buffers();
-                serialPort1.Write("XGETKPS");
-                string tbx = serialPort1.ReadLine();
-                form2.textBox4.Text = "CAN bus speed is currently set to " + tbx + " kps\n";
+                catch (Exception ex)
+                {
+                    if (serialPort1.IsOpen) { serialPort1.Close(); }
+                    MessageBox.Show(ex.Message, "E93", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
             }
         }
 

@@ -317,12 +317,15 @@ namespace TorbeZa
 
                 // This handler runs on the serial port's worker thread. Controls may only be
                 // touched on the UI thread, so the rest of the work is marshalled there. It is
-                // queued for every line, not only for "DATA", so a repeated or stale new_data is
-                // processed again.
-                this.BeginInvoke(new EventHandler(delegate
+                // queued for each new frame, and for any line once stop is set, so that the stop
+                // handler runs.
+                if (incoming.Equals("DATA") || stop == 1)
                 {
-                    process_live_data();
-                }));
+                    this.BeginInvoke(new EventHandler(delegate
+                    {
+                        process_live_data();
+                    }));
+                }
             }
             
             if (listen_CAN == 1)
@@ -357,6 +360,7 @@ namespace TorbeZa
                         // which is 123.4.
                         flow = ((new_data[9]) | (new_data[8] << 8)) / 10.0;
 
+                        double ft_ave_old = ft_ave;
                         if (ftrims == 1)  // FT stuff
                         {
                             // Raw trim scaled by 0.78125, offset by 400, then halved. For example
@@ -390,7 +394,8 @@ namespace TorbeZa
                             }
                         }
 
-                        if (ft_ave > 500)
+                        // The message is shown once, when the trims leave the logged window.
+                        if (ft_ave > 500 && ft_ave_old <= 500)
                         {
                             MessageBox.Show("Fuel system not yet/not currently running in closed loop mode\r\nFuel trims will not be logged");
                         }
@@ -398,11 +403,11 @@ namespace TorbeZa
                         //FT stuff
                         color_old = dataGridView1.Rows[grid_row].Cells[1].Style.BackColor;
 
-                        // A sample is accumulated only inside the window -100 < ft_ave < 550. The
+                        // A sample is accumulated only inside the window -100 < ft_ave <= 500. The
                         // per-row average is the running sum divided by the sample count.
                         if (MAF == 1 || MAF == 2)
                         {
-                            if (ftrims > 0 && ft_ave > -100 && ft_ave < 550)
+                            if (ftrims > 0 && ft_ave > -100 && ft_ave <= 500)
                             {
                                 trims[grid_row] = trims[grid_row] + ft_ave;
                                 count[grid_row] = count[grid_row] + 1;
@@ -846,6 +851,7 @@ namespace TorbeZa
                 view_file = 0;
                 textBox2.BackColor = Color.White;
                 t = 1;
+                t2 = 0;
                 chart1.Series["Output"].Points.Clear();
                 chart1.Series["Primary"].Points.Clear();
                 chart1.Series["Secondary"].Points.Clear();
@@ -956,12 +962,15 @@ namespace TorbeZa
 
                     if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                     {
-                        // Both branches overwrite the target. The temp log is deleted afterwards,
-                        // so closing no longer prompts.
+                        // Both branches overwrite the target, unless it is the log itself. The temp
+                        // log is deleted afterwards, so closing no longer prompts; a log opened for
+                        // playback stays.
                         if (File.Exists(saveFileDialog1.FileName))
                         {
-                            File.Copy(record_path, saveFileDialog1.FileName, true);// overwrite existing file
-                            File.Delete(record_path);
+                            if (Path.GetFullPath(saveFileDialog1.FileName) != Path.GetFullPath(record_path))
+                            {
+                                File.Copy(record_path, saveFileDialog1.FileName, true);// overwrite existing file
+                            }
                         }
 
                         else // make a new one
@@ -994,6 +1003,7 @@ namespace TorbeZa
 
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
+            TextReader tr = null;
             try
             {
                 Array.Clear(new_data, 0, new_data.Length);
@@ -1002,7 +1012,7 @@ namespace TorbeZa
                     process_data();
                 };
 
-                TextReader tr = new StreamReader(e.Argument.ToString());
+                tr = new StreamReader(e.Argument.ToString());
 
                 //Read and display lines from the file until the end of 
                 //the file is reached. 
@@ -1054,12 +1064,21 @@ namespace TorbeZa
             }
             catch (Exception ex)
             {
-                if(record == 1 || play == 1)
+                if (tr != null)
                 {
-                    stream = 0;
-                    toolStripButton9.PerformClick();
+                    tr.Close();
                 }
-                MessageBox.Show(ex.Message, "E24", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                // The worker thread may not touch controls, so the stop and the message run on
+                // the UI thread.
+                Invoke(new MethodInvoker(delegate
+                {
+                    if(record == 1 || play == 1)
+                    {
+                        stream = 0;
+                        toolStripButton9.PerformClick();
+                    }
+                    MessageBox.Show(ex.Message, "E24", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }));
             }
         }
 
@@ -1098,9 +1117,8 @@ namespace TorbeZa
 
                     if (MAF == 1 || MAF == 2)
                     {
-                        // Unlike live data, playback has no upper limit here and does not check
-                        // ftrims. Frames with mode 0 reuse the last ft_ave.
-                        if (ft_ave > -100)
+                        // The same window as live data, for frames recorded with trims on.
+                        if (ftrims > 0 && ft_ave > -100 && ft_ave <= 500)
                         {
                             trims[grid_row] = trims[grid_row] + ft_ave;
                             count[grid_row] = count[grid_row] + 1;

@@ -88,7 +88,8 @@ namespace TorbeZa {
                         line_count = 0;
                     }
                 }
-                else {
+                // Until the paused worker has finished, Resume is not taken.
+                else if (!backgroundWorker1.IsBusy) {
                     pause = 0;
                     toolStripButton1.Text = "Pause";
                     textBox2.Text = "Playing file\r\n";
@@ -340,7 +341,7 @@ namespace TorbeZa {
 
         private void scale_by_factor() {
             if (DALRIREL_Device == 1) {
-                if ((comboBox3.SelectedIndex == 0) || (comboBox3.SelectedIndex == 1) || (comboBox3.SelectedIndex == 2)) {
+                if ((comboBox3.SelectedIndex == 0) || (comboBox3.SelectedIndex == 1)) {
                     try {
                         textBox6.Text = "1.0";
                         textBox7.Text = "1.0";
@@ -521,7 +522,7 @@ namespace TorbeZa {
                 try {
                     get_serial();
                     file_save_path = Path.Combine(Path.GetTempPath(), "Mx2.trpcal");
-                    System.IO.File.AppendAllText(file_save_path, input_table_type + "\r\n" + output_table_type + "\r\n");
+                    System.IO.File.WriteAllText(file_save_path, input_table_type + "\r\n" + output_table_type + "\r\n");
                     send_dalrirel = 1;
                     textBox2.Clear();
                     textBox2.Text = "Sending Mx2 calibration file to Northwind Tuning Works.\r\n";
@@ -530,7 +531,7 @@ namespace TorbeZa {
                         toolStripButton11.PerformClick();
                     }
                     Task task1 = new Task(() => send_file());
-                    task1.ContinueWith(t => textBox2.Text = "Device settings sent to DALRIREL\r\n", TaskScheduler.FromCurrentSynchronizationContext());
+                    task1.ContinueWith(t => textBox2.Text = "Device settings sent to DALRIREL\r\n", System.Threading.CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
                     task1.Start();
                     send_dalrirel = 0;
                     comboBox3.SelectedIndex = 0;
@@ -545,6 +546,7 @@ namespace TorbeZa {
         }
 
         private void send_file() {
+            MailMessage msg = null;
             try {
                 string mod = "";
                 string input = "";
@@ -577,7 +579,7 @@ namespace TorbeZa {
                 Attachment att = new Attachment(file_save_path);
                 MailAddress from = new MailAddress("settings@mx2-tuning.example");
                 MailAddress to = new MailAddress("support@mx2-tuning.example");
-                MailMessage msg = new MailMessage(from, to);
+                msg = new MailMessage(from, to);
                 msg.Subject = "Mx2 Settings file";
                 msg.Body = "Mx2 Settings file\r\nFrom Device ID " + serial_num + "\r\n" + mod + "\r\n" + input + "\r\n" + output + "\r\nOff Hz = " + off_Hz + "\r\n";
                 //Add the Creating Attachment  
@@ -594,7 +596,16 @@ namespace TorbeZa {
                 }
             }
             catch(System.Exception error) {
+                // Disposing the message releases the attachment, so the temp file can go.
+                if (msg != null) {
+                    msg.Dispose();
+                }
+                if (System.IO.File.Exists(file_save_path)) {
+                    System.IO.File.Delete(file_save_path);
+                }
                 MessageBox.Show("Unable to send email." + error.Message, "E31", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                // The task fails, so the settings are not reported as sent.
+                throw;
             }
         }
 
@@ -679,6 +690,7 @@ namespace TorbeZa {
                     }
                 }
                 else {
+                    timer1.Start();
                     view_file = 0;
                     button12.Text = "View Cal";
                     textBox2.Clear();

@@ -44,11 +44,11 @@ namespace TorbeZa
 
 				textBox2.Text = "Sending previously saved log file to Example Tuning Support.\r\n";
 				// The continuation runs on the UI thread so the message box has an owner. It
-				// appears even when sending failed, because email_log_file catches its own errors.
+				// appears only when sending succeeded, because email_log_file passes its errors on.
 				Task.Factory.StartNew(email_log_file).ContinueWith(delegate (Task t)
 				{
 					return MessageBox.Show("File Sent");
-				}, TaskScheduler.FromCurrentSynchronizationContext());
+				}, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
 			}
 			catch (Exception ex)
 			{
@@ -58,12 +58,13 @@ namespace TorbeZa
 
 		private void email_log_file()
 		{
+			MailMessage mailMessage = null;
 			try
 			{
 				var data = new Attachment(log_file);
 				var from = new MailAddress("logs@vendor.example");
 				var to = new MailAddress("support@vendor.example");
-				var mailMessage = new MailMessage(from, to)
+				mailMessage = new MailMessage(from, to)
 				{
 					Subject = "Mx2 log file",
 					Body = "Mx2 log file\r\nFrom Device ID " + serial_num + "\r\n"
@@ -80,7 +81,13 @@ namespace TorbeZa
 			}
 			catch (Exception ex)
 			{
+				// Disposing the message releases the log file it attached.
+				if (mailMessage != null)
+				{
+					mailMessage.Dispose();
+				}
 				_ = MessageBox.Show("Unable to send email. Are you using a VPN?\r\n " + ex.Message, "E33", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				throw;
 			}
 		}
 
@@ -426,13 +433,14 @@ namespace TorbeZa
 					{
 					}
 					while (!serialPort1.IsOpen);
-					clear_buffers();
-					serialPort1.Write("XCLRFLT");
-					textBox2.AppendText(serialPort1.ReadLine() + "\r\n");
-					toolStripSplitButton3.BackColor = Color.Lime;
-					toolStripSplitButton3.BackgroundImage = Properties.Resources.Green_Square;
-					toolStripSplitButton3.ForeColor = Color.Black;
 				}
+
+				clear_buffers();
+				serialPort1.Write("XCLRFLT");
+				textBox2.AppendText(serialPort1.ReadLine() + "\r\n");
+				toolStripSplitButton3.BackColor = Color.Lime;
+				toolStripSplitButton3.BackgroundImage = Properties.Resources.Green_Square;
+				toolStripSplitButton3.ForeColor = Color.Black;
 
 				textBox2.AppendText("Checking for current faults\r\n");
 				// first_run = 0 keeps fault_report from clearing the box, so the clear-reply text
@@ -844,11 +852,6 @@ namespace TorbeZa
 									dtc_pending_list.Clear();
 									dtc_current_list.Clear();
 									dtc_permanent_list.Clear();
-								}
-
-								if (throttle_reset == 1)
-								{
-									throttle_reset = 0;
 								}
 
 								if (vin == 1)

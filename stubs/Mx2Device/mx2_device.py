@@ -169,10 +169,11 @@ def can_lines(can_id, data):
 
 
 class Module:
-    def __init__(self, port, firmware, ecu, boot_failures, table_bytes=None):
+    def __init__(self, port, firmware, ecu, boot_failures, table_bytes=None, fuel_trim=None):
         self.port = port
         self.firmware = firmware
         self.table_bytes = table_bytes
+        self.fuel_trim = fuel_trim
         self.boot = False
         self.boot_failures = boot_failures
         self.image = b""
@@ -260,7 +261,7 @@ class Module:
         lambda_x100 = 100 + (step % 9) - 4
         trim_raw = 0
         if self.trims:
-            fuel_trim = ((step % 21) - 10) / 2.0
+            fuel_trim = self.fuel_trim if self.fuel_trim is not None else ((step % 21) - 10) / 2.0
             trim_raw = int(round((2 * fuel_trim + (400 if self.trims == 1 else 200)) / 0.78125))
         values = [int(output), primary, secondary]
         data = bytearray()
@@ -513,6 +514,8 @@ def main():
                         help="how many firmware images the bootloader rejects before it takes one")
     parser.add_argument("--table-bytes", type=int, default=None,
                         help="how many bytes of each table reply reach the program (a cut link)")
+    parser.add_argument("--fuel-trim", type=float, default=None,
+                        help="a fixed fuel trim in the live frames (large while not in closed loop)")
     options = parser.parse_args()
 
     master, slave = os.openpty()
@@ -533,7 +536,7 @@ def main():
     sys.stdout.write("Mx2 stand-in on %s (%s)\n" % (options.link, os.ttyname(slave)))
     sys.stdout.flush()
     Module(Port(master), options.firmware, Ecu(options.ecu_ids, options.ecu_kbps), options.boot_failures,
-           options.table_bytes).run()
+           options.table_bytes, options.fuel_trim).run()
 
 
 if __name__ == "__main__":

@@ -213,8 +213,18 @@ namespace TorbeZa.Tests
             using (Module module = new Module())
             using (App app = can_tools())
             {
-                app.can.button7.PerformClick();
-                app.receive(300, 1000);
+                // The stream's lines reach the text box from the UI thread.
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    app.can.button7.PerformClick();
+                    app.receive(300, 1000);
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                }
+                Assert.Contains("RX  ", log(app));
                 Assert.Equal("End Stream", app.can.button7.Text);
                 foreach (string id in new[] { "0C9", "1E9", "3D1" })
                 {

@@ -45,12 +45,21 @@ namespace TorbeZa.Tests
                 Assert.Equal(1, app.get<int>("stream"));
                 // Clearing the chart ends at Mono's Points.Clear.
                 Assert.True(app.said("E89"));
+                // A line other than the frame marker brings no frame.
+                app.form.process_incoming_data("Fuel trims bank 1");
+                app.pump();
+                Assert.Equal(0, app.get<int>("counter"));
                 app.receive();
                 assert_first_frame(app);
                 Assert.Equal("1", app.text("label10"));
                 Assert.True(app.said("E21"));
                 Assert.True(module.got("XSTPSTR"));
                 Assert.Equal(0, app.get<int>("stream"));
+
+                // The automatic clear of a long session starts the peak search over too.
+                app.set("t2", 70000);
+                app.click("toolStripButton14");
+                Assert.Equal(0, app.get<int>("t2"));
             }
         }
 
@@ -120,6 +129,8 @@ namespace TorbeZa.Tests
                 assert_first_frame(app);
                 Assert.True(app.said("E25"));
                 Assert.Equal("End of log file or palyback stopped \r\n", app.text("textBox2"));
+                // The frame was recorded with fuel trims off, so it adds no trim.
+                Assert.Null(app.grid.Rows[30].Cells[2].Value);
 
                 app.set("counter", 0);
                 app.file = saved;
@@ -132,6 +143,37 @@ namespace TorbeZa.Tests
                 Assert.Contains("Ignore Secondary below 120 Hz", header);
                 app.pump(1000);
                 assert_first_frame(app);
+
+                // Saving the played log over itself, or over another log, keeps it. (The
+                // dialog's own overwrite question would block the test's message-box closer.)
+                app.get<SaveFileDialog>("saveFileDialog1").OverwritePrompt = false;
+                app.file = saved;
+                app.click("toolStripButton2");
+                Assert.False(app.said("E34"));
+                Assert.Contains("log file saved to " + saved, app.text("textBox2"));
+                string other = Path.Combine(Path.GetTempPath(), "other.trplog");
+                File.WriteAllText(other, "");
+                app.file = other;
+                app.click("toolStripButton2");
+                Assert.True(File.Exists(saved));
+                Assert.Equal(File.ReadAllLines(saved), File.ReadAllLines(other));
+
+                // A log cut off inside a frame stops playback with an error, shown by the UI
+                // thread.
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    File.WriteAllLines(saved, new[] { "DATA", "23", "42" });
+                    app.file = saved;
+                    app.click("playFromSavedFileToolStripMenuItem");
+                    app.pump(500);
+                    Assert.True(app.said("E24"));
+                    Assert.Equal(0, app.get<int>("play"));
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                }
 
                 File.WriteAllLines(saved, new[] { "LOG", "1" });
                 app.click("playFromSavedFileToolStripMenuItem");
@@ -180,6 +222,18 @@ namespace TorbeZa.Tests
                 app.receive();
                 Assert.Equal(-5.08, Convert.ToDouble(app.grid.Rows[30].Cells[2].Value), 2);
                 Assert.False(app.get<CheckBox>("checkBox3").Checked);
+            }
+            // Out of closed loop the trims are large: the user is told, and they are not logged.
+            using (Module module = new Module("--fuel-trim 520"))
+            using (App app = connected())
+            {
+                app.form.device_type = "V4";
+                app.get<CheckBox>("checkBox3").Checked = true;
+                app.pump();
+                app.click("toolStripButton8");
+                app.receive();
+                Assert.True(app.said("Fuel trims will not be logged"));
+                Assert.Null(app.grid.Rows[30].Cells[2].Value);
             }
         }
 

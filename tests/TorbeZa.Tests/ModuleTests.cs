@@ -247,6 +247,12 @@ namespace TorbeZa.Tests
                 Assert.Contains("Stored faults cleared", log);
                 Assert.Contains("There are no stored faults", log);
                 Assert.Equal(Color.Lime, faults.BackColor);
+
+                // The port may still be open, for example after a CAN session.
+                app.form.serialPort1.Open();
+                app.click("toolStripMenuItem2");
+                Assert.Equal(2, module.count("XCLRFLT"));
+                Assert.Contains("Stored faults cleared", app.text("textBox2"));
             }
         }
 
